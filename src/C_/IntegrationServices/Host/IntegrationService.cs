@@ -48,7 +48,16 @@ namespace BraveNor.LIMS.IntegrationServices.Host
 
         public string LoadOMSJob(string userName, string password, string omsXML)
         {
-            throw new NotImplementedException();
+            try
+            {
+                return new SorbyIntegrationServiceService().LoadOMSJob(userName, password, omsXML);
+            }
+            catch (Exception ex)
+            {
+                BVServiceFaultException fault = new BVServiceFaultException(ClientReturnErrorCode.BVInternalError);
+                FaultReason faultReason = new FaultReason(ex.ToString());
+                throw new FaultException<BVServiceFaultException>(fault, faultReason);
+            }
         }
 
         public long ProcessTransaction(string inputStream, string streamFormat)
