@@ -64,6 +64,7 @@ namespace BraveNor.LIMS.IntegrationServices.Tests
         public void TransactionsWithWrongPasswordFormatOrStreamAreRefused()
         {
             Assert.Throws<FaultException<BVServiceFaultException>>(() => service.OMSProcessTransaction("<Order/>", "XML", "Order", "lims", "wrong"));
+            Assert.DoesNotContain("lims123", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LimsData.xml")));
             Assert.Throws<FaultException<BVServiceFaultException>>(() => service.ProcessTransaction("a;b", "CSV"));
             Assert.Throws<FaultException<BVServiceFaultException>>(() => service.ProcessTransaction("<Order>", "XML"));
         }

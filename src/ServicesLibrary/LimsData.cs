@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Xml.Linq;
 
 namespace BraveNor.LIMS.ServicesLibrary
@@ -43,9 +44,17 @@ namespace BraveNor.LIMS.ServicesLibrary
 
         public static void CheckUser(string userName, string password)
         {
-            if (!Rows("User").Any(x => (string)x.Attribute("UserName") == userName && (string)x.Attribute("Password") == password))
+            if (!Rows("User").Any(x => (string)x.Attribute("UserName") == userName && (string)x.Attribute("PasswordHash") == Hash(password, (string)x.Attribute("Salt"))))
             {
                 throw new UnauthorizedAccessException("Wrong user name or password for user " + userName);
+            }
+        }
+
+        private static string Hash(string password, string salt)
+        {
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(password, Convert.FromBase64String(salt), 10000, HashAlgorithmName.SHA256))
+            {
+                return Convert.ToBase64String(pbkdf2.GetBytes(32));
             }
         }
     }
