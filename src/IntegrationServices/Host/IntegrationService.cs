@@ -156,8 +156,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
         {
             try
             {
-                SampleContainerService container = new SampleContainerService();
-                return container.GetSampleContainerByLocationData(locationID);
+                SampleContainerService service = new SampleContainerService();
+                return service.GetSampleContainerByLocationData(locationID);
             }
             catch (Exception ex)
             {
@@ -171,8 +171,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
         {
             try
             {
-                LinkTableService script = new LinkTableService();
-                return script.GetLocationIDByDeviceESN(esn);
+                LinkTableService service = new LinkTableService();
+                return service.GetLocationIDByDeviceESN(esn);
             }
             catch (Exception ex)
             {
@@ -186,8 +186,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
         {
             try
             {
-                CommonService script = new CommonService();
-                return script.GetMaxContainerCutOffID();
+                CommonService service = new CommonService();
+                return service.GetMaxContainerCutOffID();
             }
             catch (Exception ex)
             {
@@ -215,8 +215,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
         {
             try
             {
-                PrintingIntegrationService script = new PrintingIntegrationService();
-                return script.SendMultipleSampleLabelsToPrinter(sampleIDs, printerName, labelType, isPrintingByContainer);
+                PrintingIntegrationService service = new PrintingIntegrationService();
+                return service.SendMultipleSampleLabelsToPrinter(sampleIDs, printerName, labelType, isPrintingByContainer);
             }
             catch (Exception ex)
             {
@@ -230,8 +230,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
         {
             try
             {
-                PrintingIntegrationService script = new PrintingIntegrationService();
-                int labelType = script.GetLabelTypeForIntegrationPrinting(labelTypeName);
+                PrintingIntegrationService service = new PrintingIntegrationService();
+                int labelType = service.GetLabelTypeForIntegrationPrinting(labelTypeName);
                 return new PrintingIntegrationService().SendMultipleSampleLabelsToPrinter(sampleIDs, printerName, labelType, isPrintingByContainer);
             }
             catch (Exception ex)
@@ -250,8 +250,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
                 {
                     labelType = 4;
                 }
-                PrintingIntegrationService script = new PrintingIntegrationService();
-                return script.GetVariousPDFLabelForIntegration(sampleIDs, labelType.Value, isPrintingByContainer);
+                PrintingIntegrationService service = new PrintingIntegrationService();
+                return service.GetVariousPDFLabelForIntegration(sampleIDs, labelType.Value, isPrintingByContainer);
             }
             catch (Exception ex)
             {
@@ -265,8 +265,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
         {
             try
             {
-                PrintingIntegrationService script = new PrintingIntegrationService();
-                int labelType = script.GetLabelTypeForIntegrationPrinting(labelTypeName);
+                PrintingIntegrationService service = new PrintingIntegrationService();
+                int labelType = service.GetLabelTypeForIntegrationPrinting(labelTypeName);
                 return new PrintingIntegrationService().GetVariousPDFLabelForIntegration(sampleIDs, labelType, isPrintingByContainer);
             }
             catch (Exception ex)
@@ -294,9 +294,9 @@ namespace BraveNor.LIMS.IntegrationServices.Host
                           
                 byte[] result = null;
 
-                var script = new PrintingIntegrationService();
+                var service = new PrintingIntegrationService();
 
-                bool returnResult = script.SorbyPrintLabel(labelJobs, out result);
+                bool returnResult = service.SorbyPrintLabel(labelJobs, out result);
 
                 if (labelJobs.LabelSetting.PRINTING_MODE.ToUpper() == "DIRECT")
                 {
@@ -412,7 +412,7 @@ namespace BraveNor.LIMS.IntegrationServices.Host
     public class PrintingResult
     {
         bool boolValue = true;
-        byte[] stringValue = new byte[0];
+        byte[] pdfData = new byte[0];
         string faultReason = string.Empty;
 
         [DataMember]
@@ -425,8 +425,8 @@ namespace BraveNor.LIMS.IntegrationServices.Host
          [DataMember]
         public byte[] PDFData
         {
-            get { return stringValue; }
-            set { stringValue = value; }
+            get { return pdfData; }
+            set { pdfData = value; }
         }
 
         [DataMember]
