@@ -232,7 +232,7 @@ namespace BraveNor.LIMS.IntegrationServices.Host
             {
                 PrintingIntegrationService service = new PrintingIntegrationService();
                 int labelType = service.GetLabelTypeForIntegrationPrinting(labelTypeName);
-                return new PrintingIntegrationService().SendMultipleSampleLabelsToPrinter(sampleIDs, printerName, labelType, isPrintingByContainer);
+                return service.SendMultipleSampleLabelsToPrinter(sampleIDs, printerName, labelType, isPrintingByContainer);
             }
             catch (Exception ex)
             {
@@ -267,7 +267,7 @@ namespace BraveNor.LIMS.IntegrationServices.Host
             {
                 PrintingIntegrationService service = new PrintingIntegrationService();
                 int labelType = service.GetLabelTypeForIntegrationPrinting(labelTypeName);
-                return new PrintingIntegrationService().GetVariousPDFLabelForIntegration(sampleIDs, labelType, isPrintingByContainer);
+                return service.GetVariousPDFLabelForIntegration(sampleIDs, labelType, isPrintingByContainer);
             }
             catch (Exception ex)
             {
